@@ -1,0 +1,175 @@
+using RalsaFen.Db.Client46;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using RestSharp;
+using System;
+using System.IO;
+using System.Linq;
+
+namespace Wi.Cmd
+{
+    /// <summary>
+    /// Console command over the "hoxblog" article store: builds a search from request.filter, then
+    /// acts on every match according to request.command.
+    /// </summary>
+    public class Articles : BaseCmd, ICmd
+    {
+        internal override void _run(dynamic request)
+        {
+            dynamic requestFilter = request.filter.ToString();
+            dynamic qry = JsonConvert.DeserializeObject("{}");
+
+            qry.document = JsonConvert.DeserializeObject("{}");
+            qry.container = "hoxblog";
+
+            // Filter forms: "all" searches with an empty document, "-tag X" matches tag X, "a;b"
+            // matches only tag "a", and any other text matches the application field.
+            if (requestFilter as string != "all")
+            {
+                if (requestFilter.StartsWith("-tag"))
+                {
+                    var tags = requestFilter.Replace("-tag ", "");
+                    qry.document.tag = tags;
+                }
+                else if (requestFilter.Contains(";"))
+                {
+                    dynamic tag_parts = requestFilter.Split(";"[0])[0];
+                    qry.document.tag = tag_parts;
+                }
+                else
+                {
+                    qry.document.application = request.filter.ToString();
+                }
+            }
+
+            SearchResult res = svc.SearchCall(Method.PUT, "Ho/Search", qry);
+
+            if (res != null)
+            {
+                if (res.Success)
+                {
+                    switch (request.command.ToString())
+                    {
+                        case "show":
+                            Util.ChangeColor(Colours.y);
+                            Console.WriteLine("{0,-30} {1, -10} {2, -40}", "Tag", "Approved", "Title");
+                            Util.ChangeColor(Colours.w);
+                            foreach (dynamic article in res.Results)
+                            {
+                                Console.WriteLine("{0,-30} {1, -10} {2, -40}", article.tag, article.approved, article.title);
+                            }
+                            break;
+                        case "clone":
+                        case "pull":
+                            foreach (dynamic article in res.Results)
+                            {
+                                // Clone and pull share this branch, so pull also clones each match
+                                // whenever request.newtag is set, and both write the article to
+                                // disk afterwards.
+                                CloneArticle(article, request.newtag);
+                                // CloneArticle has already replaced article.tag with the new tag,
+                                // so when cloning the file is named after the new tag, not the
+                                // original.
+                                string pullPath = ArticlePath(article.tag);
+                                // A tag that resolves outside the base directory yields null, and
+                                // that article is skipped without a message.
+                                if (pullPath == null)
+                                {
+                                    continue;
+                                }
+                                File.WriteAllText(pullPath, article.content.ToString());
+                                // The message is built from BasePath and the raw tag, so it can
+                                // differ from the resolved path actually written.
+                                Console.WriteLine(Path.Combine(BasePath, string.Format("{0}.html saved to disk.", article.tag)));
+                            }
+                            break;
+                        case "push":
+                            foreach (dynamic article in res.Results)
+                            {
+                                string pushPath = ArticlePath(article.tag);
+                                // Articles with no local file are skipped silently; only matches
+                                // from the current search are pushed, never extra local files.
+                                if(pushPath != null && File.Exists(pushPath))
+                                {
+                                    string file = File.ReadAllText(pushPath);
+
+                                    article.content = file;
+
+                                    var pushReponse = svc.Update(new UpdateRequest("hoxblog", article));
+                                    if (pushReponse.Success)
+                                    {
+                                        Console.WriteLine(string.Format("Article {0} successfully pushed.", article.tag));
+                                    }
+                                    else
+                                    {
+                                        Console.WriteLine(JsonHelper.FormatJson(pushReponse));
+
+                                    }
+
+                                }
+                            }
+                            break;
+                        default:
+                            Console.WriteLine(JsonHelper.FormatJson(res));
+                            break;
+                    }
+                }
+                else
+                {
+                    Console.WriteLine(JsonHelper.FormatJson(res));
+                }
+            }
+            else
+            {
+                Util.Oops();
+            }
+
+        }
+
+        private string ArticlePath(object tag)
+        {
+            // An empty BasePath means the current working directory.
+            string baseDir = Path.GetFullPath(string.IsNullOrEmpty(BasePath) ? "." : BasePath);
+            string full = Path.GetFullPath(Path.Combine(baseDir, string.Format("{0}.html", tag)));
+            // The trailing separator stops a sibling such as "blog2" from passing as inside
+            // "blog", e.g. "C:\blog\" against "C:\blog2\x.html".
+            string prefix = baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? baseDir : baseDir + Path.DirectorySeparatorChar;
+            return full.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? full : null;
+        }
+
+        private void CloneArticle(dynamic c, string newtag)
+        {
+            if(newtag != null)
+            {
+                string message = "{0} saved as {1}";
+
+                var saveString = string.Format(message, c.tag, newtag);
+
+                // Clearing _id lets the insert create a new record instead of reusing the source
+                // id.
+                c.tag = newtag;
+                c._id = null;
+                Console.WriteLine("Title:");
+                c.title = Console.ReadLine();
+                Console.WriteLine("Container:");
+                c.container = Console.ReadLine();
+                Console.WriteLine("Search tags:");
+                c.searchtags = Console.ReadLine();
+                Console.WriteLine("Short Summary:");
+                c.resume = Console.ReadLine();
+
+                // The insert goes to "hoxshi", not the "hoxblog" container that was searched; only
+                // success is reported.
+                var res = svc.Add(new InsertRequest("hoxshi", c));
+
+                if (res.Success)
+                {
+                    Console.WriteLine(saveString);
+
+                }
+
+            }
+        }
+
+    }
+}

@@ -1,0 +1,57 @@
+using RalsaFen.Db.Client46;
+using Newtonsoft.Json;
+using System.IO;
+using System.Reflection.Emit;
+using System.Timers;
+using Wi.Utils;
+
+namespace Wi.Cmd
+{
+    public abstract class BaseCmd
+    {
+        /// <summary>
+        /// Built per command instance from the static key and URL, so an environment switch reaches
+        /// only commands created afterwards.
+        /// </summary>
+        internal IClient svc = new Client(StorageType.Service, Secretkey, ServiceUrl);
+
+        internal static string Secretkey
+        {
+            get; set;
+        }
+
+        internal static string ServiceUrl
+        {
+            get; set;
+        }
+
+        /// <summary>
+        /// Resolves against the current working directory, not the executable's folder.
+        /// </summary>
+        internal static string BasePath
+        {
+            get
+            {
+                string executableLocation = Path.GetFullPath(Directory.GetCurrentDirectory());
+
+                return executableLocation;
+            }
+        }
+        internal abstract void _run(dynamic request);
+
+        /// <summary>
+        /// Parses the raw JSON and runs the command, with an optional console spinner meanwhile.
+        /// </summary>
+        public void Run(string request, bool spin = true)
+        {
+            var spinner = new Spinner(200);
+            if (spin) spinner.Start();
+            // If parsing or the command throws, Stop and Dispose are skipped and the spinner keeps
+            // going.
+            _run(JsonConvert.DeserializeObject(request));
+            if (spin) spinner.Stop();
+
+            spinner.Dispose();
+        }
+    }
+}

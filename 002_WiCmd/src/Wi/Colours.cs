@@ -1,0 +1,1 @@
+namespace Wi { public enum Colours { w, y, b, g, r, d } }
