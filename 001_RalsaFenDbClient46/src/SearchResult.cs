@@ -8,6 +8,6 @@ namespace RalsaFen.Db.Client46
         public string Header;
         public bool Success;
         public string Error;
-        public object[] Results;
+        public dynamic[] Results;
     }
 }

@@ -10,7 +10,7 @@ namespace Wi.Cmd
 {
     /// <summary>
     /// Console command over the "hoxblog" article store: builds a search from request.filter, then
-    /// acts on every match according to request.command.
+    /// acts on every match according to request.action.
     /// </summary>
     public class Articles : BaseCmd, ICmd
     {
@@ -48,7 +48,7 @@ namespace Wi.Cmd
             {
                 if (res.Success)
                 {
-                    switch (request.command.ToString())
+                    switch (request.action.ToString())
                     {
                         case "show":
                             Util.ChangeColor(Colours.y);
@@ -64,9 +64,9 @@ namespace Wi.Cmd
                             foreach (dynamic article in res.Results)
                             {
                                 // Clone and pull share this branch, so pull also clones each match
-                                // whenever request.newtag is set, and both write the article to
-                                // disk afterwards.
-                                CloneArticle(article, request.newtag);
+                                // whenever request.tag is set (an empty tag means none), and both
+                                // write the article to disk afterwards.
+                                CloneArticle(article, string.IsNullOrEmpty((string)request.tag) ? null : request.tag.ToString());
                                 // CloneArticle has already replaced article.tag with the new tag,
                                 // so when cloning the file is named after the new tag, not the
                                 // original.
@@ -158,9 +158,9 @@ namespace Wi.Cmd
                 Console.WriteLine("Short Summary:");
                 c.resume = Console.ReadLine();
 
-                // The insert goes to "hoxshi", not the "hoxblog" container that was searched; only
-                // success is reported.
-                var res = svc.Add(new InsertRequest("hoxshi", c));
+                // The insert goes to the "hoxblog" container that was searched; only success is
+                // reported.
+                var res = svc.Add(new InsertRequest("hoxblog", c));
 
                 if (res.Success)
                 {

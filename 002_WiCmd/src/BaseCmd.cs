@@ -37,6 +37,11 @@ namespace Wi.Cmd
                 return executableLocation;
             }
         }
+        /// <summary>
+        /// The reply a command leaves for Get; Success stays false until the command sets it.
+        /// </summary>
+        internal BasicResponse Response = new BasicResponse();
+
         internal abstract void _run(dynamic request);
 
         /// <summary>
@@ -52,6 +57,12 @@ namespace Wi.Cmd
             if (spin) spinner.Stop();
 
             spinner.Dispose();
+        }
+
+        public BasicResponse Get(string request, bool spin = true)
+        {
+            Run(request, spin);
+            return Response;
         }
     }
 }

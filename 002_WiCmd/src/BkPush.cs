@@ -1,5 +1,6 @@
 using RalsaFen.Db.Client46;
 using Newtonsoft.Json;
+using Syvotix.Cmd;
 
 namespace Wi.Cmd
 {

@@ -9,8 +9,8 @@ namespace Wi.Cmd
     {
         internal override void _run(dynamic request)
         {
-            // Values are compared case-sensitively, so "Sandbox" falls to the default branch.
-            switch (request.env.ToString())
+            // Values are compared lower-cased, so "Sandbox" picks the sandbox.
+            switch (request.environment.ToString().ToLower())
             {
                 case "sandbox":
                 // ServiceUrl is still null only on the first call, which keeps the startup choice
@@ -27,6 +27,8 @@ namespace Wi.Cmd
                 default: Console.WriteLine("Invalid request. Please choose between Production | Sandbox");
                     break;
             }
+            // The index of the environment in use, production 0 or sandbox 1, also after an unknown name.
+            Response.Result = ServiceUrl == ConfigurationManager.AppSettings["SandboxHoxDbSvcUrl"] ? "1" : "0";
         }
     }
 }

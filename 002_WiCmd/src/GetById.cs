@@ -8,8 +8,8 @@ namespace Wi.Cmd
     {
         internal override void _run(dynamic request)
         {
-            // Passes the dynamic container field without a string conversion.
-            Console.WriteLine(JsonHelper.FormatJson(svc.GetById(new SearchRequest(container: request.container, document: request.filter))));
+            // The container is cast to string and the filter serialised before it is posted.
+            Console.WriteLine(JsonHelper.FormatJson(svc.GetById(new SearchRequest(container: (string)request.container, document: request.filter, serializeBeforePost: true))));
         }
     }
 }

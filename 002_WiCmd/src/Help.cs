@@ -9,9 +9,8 @@ namespace Wi.Cmd
     {
         internal override void _run(dynamic request)
         {
-            // Relative path, so help.txt must be in the current working directory; the lines are
-            // read lazily.
-            var lines = System.IO.File.ReadLines("help.txt");
+            // help.txt ships in the program's folder; the lines are read lazily.
+            var lines = System.IO.File.ReadLines(Path.Combine(AppContext.BaseDirectory, "help.txt"));
 
             foreach (var line in lines)
             {

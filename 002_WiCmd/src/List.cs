@@ -11,7 +11,7 @@ namespace Wi.Cmd
             var setting = new Setting();
             // The table name is read from the second argument, so request must hold at least two
             // items.
-            var r = new SearchRequest(request[1], setting);
+            var r = new SearchRequest((string)request[1], setting);
 
             System.Console.WriteLine(JsonHelper.FormatJson(svc.Search(r)));
         }

@@ -15,13 +15,13 @@ namespace Wi.Cmd
         {
             if (request != null)
             {
-                if (request.user != null && request.pwd != null)
+                if (request.u != null && request.p != null)
                 {
-                    var user = request.user.ToString();
-                    var pwd = request.pwd.ToString();
-                    // The cast throws if save is missing from the request; a failed login here
+                    var user = request.u.ToString();
+                    var pwd = request.p.ToString();
+                    // The cast throws if g is missing from the request; a failed login here
                     // falls through to the key file or the prompt.
-                    if (this.PerformLogin(user, pwd, (bool)request.save))
+                    if (this.PerformLogin(user, pwd, (bool)request.g))
                         return;
                 };
             }
@@ -36,6 +36,7 @@ namespace Wi.Cmd
                 if (!String.IsNullOrEmpty(k))
                 {
                     Secretkey = IwCript.Decrypt(k);
+                    Response = new BasicResponse { Success = true, Result = Secretkey };
                     Console.WriteLine("Loged in with key file.");
                 }
                 reader.Dispose();
@@ -102,6 +103,7 @@ namespace Wi.Cmd
                 if (resp.Success)
                 {
                     Secretkey = resp.Result;
+                    Response = resp;
                     if (persist)
                     {
                         var writer = new StreamWriter(File.Create(Path.Combine(BasePath, "RalsaFen.K")));

@@ -5,7 +5,7 @@ using RalsaFen.Db.Client46;
 using Wi.Utils;
 
 namespace Wi.Cmd {
-  public class Welcome : BaseCmd {
+  public class Welcome : BaseCmd, ICmd {
     public Welcome() {
       var version = "v1.0.0.1";
       Console.WriteLine($"Welcome to Wi (RalsaFen command line interface) {version}");
@@ -31,7 +31,7 @@ namespace Wi.Cmd {
         Console.WriteLine("Please update your CLI version at www.ralsafen.example!");
         // Only an error text of exactly "exit" ends the process, with code 0.
         if (response != null && response.Error == "exit") {
-          Environment.Exit(0);
+          System.Environment.Exit(0);
         }
       }
     }

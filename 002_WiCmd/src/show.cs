@@ -6,8 +6,8 @@ namespace Wi.Cmd
     {
         internal override void _run(dynamic request)
         {
-            // The request type is converted to a string and used as the name handed to Loader.
-            new Loader().Load(request.type.ToString().ToString(), "show", request);
+            // The request's objects are converted to a string and used as the name handed to Loader.
+            new Loader().Load(request.objects.ToString().ToString(), "show", request);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Wi.Cmd
         {
             IClient svc = this.svc;
             // The request filter is passed as the document to store in the container.
-            Console.WriteLine(JsonHelper.FormatJson(svc.Update(new UpdateRequest(container: request.container, document: request.filter))));
+            Console.WriteLine(JsonHelper.FormatJson(svc.Update(new UpdateRequest(container: (string)request.container, document: request.filter))));
         }
     }
 }

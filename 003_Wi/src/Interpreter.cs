@@ -3,6 +3,7 @@ using RalsaFen.Server.MqttBroker;
 using RalsaFen.Client.Common;
 using RalsaFen.Local.Api;
 using Newtonsoft.Json;
+using RalsaFen.Db.Client46;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -71,11 +72,11 @@ namespace Wi
             while (command != "quit")
             {
                 // Red marks environment 0 (production); every other environment prompts in yellow.
-                Util.ChangeColor(Env == 0 ? Colours.RED : Colours.YELLOW);
+                Util.ChangeColor(Env == 0 ? Colours.r : Colours.y);
                 // Env 0 shows "Wi", 1 "TST", any other value "SQL"; the alias comes from config
                 // and must be present or the indexer is used on a missing key.
                 Console.Write("{1}@{0}>", Env == 0 ? "Wi" : Env == 1 ? "TST" : "SQL", fac.config["HoxAlias"]);
-                Util.ChangeColor(Colours.GREEN);
+                Util.ChangeColor(Colours.g);
                 command = Console.ReadLine();
 
                 // Environment.Exit never returns, so the break that follows is never reached; the
@@ -201,7 +202,7 @@ namespace Wi
                                 {
                                     switch (commArr[i + 1].ToLower())
                                     {
-                                        case "profiles": fac.Get("Profiles").Run(ToStr(new { action =  commArr[i].ToLower(), filter = GetFilter(commArr, i) }),true); continue;
+                                        case "profiles": fac.Get("ShowProfiles").Run(ToStr(new { action =  commArr[i].ToLower(), filter = GetFilter(commArr, i) }),true); continue;
                                         case "articles": fac.Get("Articles").Run(ToStr(new { action = commArr[i].ToLower(), option = commArr[i+1], filter = GetFilter(commArr, i) }),true); continue;
                                         case "documents":
                                         case "docs": fac.Get("Documents").Run(ToStr(new { action = commArr[i].ToLower(), option = commArr[i+1], filter = GetFilter(commArr, i) }),true); continue;
@@ -209,7 +210,7 @@ namespace Wi
                                         case "features": fac.Get("Features").Run(ToStr(new { action = commArr[i].ToLower(), option = commArr[i+1], filter = GetFilter(commArr, i) }),true); continue;
                                         case "app":
                                         case "apps": fac.Get("Shis").Run(ToStr(new { action = commArr[i].ToLower(), option = commArr[i+1], filter = GetFilter(commArr, i) }),true); continue;
-                                        case "users": fac.Get("Users").Run(ToStr(new { action = commArr[i].ToLower(), filter = GetFilter(commArr, i) }),true); continue;
+                                        case "users": fac.Get("BkShow").Run(ToStr(new { action = commArr[i].ToLower(), type = "users", filter = GetFilter(commArr, i) }),true); continue;
                                         // For customers the parsed filter is sent as "id", not
                                         // "filter".
                                         case "customers": fac.Get("Customers").Run(ToStr(new { action = commArr[i].ToLower(), option = "all", id = GetFilter(command) }),true); continue;
@@ -350,7 +351,7 @@ namespace Wi
                                     {
                                         // Needs at least three tokens; "new profile" alone indexes
                                         // past the end and throws.
-                                        case "profile": if (commArr.Count > i + 3) { fac.Get("Profiles").Run(ToStr(new { action = commArr[i].ToLower(), key = commArr[i + 2], description = commArr[i + 3] }),true); continue; } else { fac.Get("Profiles").Run(ToStr(new { action = commArr[i].ToLower(), key = commArr[i + 2], description = "" }),true); } continue;
+                                        case "profile": if (commArr.Count > i + 3) { fac.Get("NewProfile").Run(ToStr(new { action = commArr[i].ToLower(), name = commArr[i + 2], description = commArr[i + 3] }),true); continue; } else { fac.Get("NewProfile").Run(ToStr(new { action = commArr[i].ToLower(), name = commArr[i + 2], description = "" }),true); } continue;
                                         case "user": if (commArr.Count > i + 3) { fac.Get("Users").Run(ToStr(new { action = commArr[i].ToLower(), username = commArr[i + 2], password = commArr[i + 3] }),true); continue; } else { Util.Oops(); } continue;
                                         case "feature": fac.Get("Features").Run(ToStr(new { action = commArr[i].ToLower(), option = commArr[i + 1], tag = GetNewTag(commArr, i), filter = GetFilter(commArr, i) }),true); continue;
 
@@ -592,9 +593,9 @@ namespace Wi
                                             {
                                                 if (webServer != null)
                                                 {
-                                                    // The reference is dropped without calling a stop
-                                                    // method, so the null check in enable allows a new
-                                                    // start.
+                                                    // Stopped and dropped, so the null check in enable
+                                                    // allows a new start on the same port.
+                                                    webServer.Stop();
                                                     webServer = null;
                                                     Console.WriteLine("Api Server stopped.");
                                                 }
@@ -721,22 +722,22 @@ namespace Wi
         }
 
         /// <summary>
-        /// Returns the tokens after the verb and kind (from a+2), or a single "all" when there are
-        /// none.
+        /// Returns the tokens after the verb and kind (from a+2) joined by spaces, stopping before
+        /// "-as", or "all" when there are none.
         /// </summary>
-        internal IEnumerable<string> GetFilter(List<string> comm, int a)
+        internal string GetFilter(List<string> comm, int a)
         {
-            if (comm.Count > a + 2)
+            if (comm.Count > a + 2 && comm[a + 2] != "-as")
             {
                 var fin = new List<string>();
-                for (var i = a + 2; i < comm.Count; i++)
+                for (var i = a + 2; i < comm.Count && comm[i] != "-as"; i++)
                 {
                     fin.Add(comm[i]);
                 }
-                return fin;
+                return string.Join(" ", fin);
             }
             else
-                return new List<string> { "all" };
+                return "all";
         }
 
         /// <summary>

@@ -7,6 +7,8 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using Wi;
+using Wi.Cmd;
 
 namespace Syvotix.Cmd
 {
@@ -233,11 +235,15 @@ namespace Syvotix.Cmd
                                         // filter.
                                         line.version = tag.Split(';')[1];
                                     }
-                                    // The update result is not checked here, so the success
-                                    // message is printed even when the service rejects the
-                                    // template.
-                                    svc.Update(new UpdateRequest("hoxshi", line));
-                                    Console.WriteLine($"Tag {line.tag} version {line.version} successfully pushed.");
+                                    var result = svc.Update(new UpdateRequest("hoxshi", line));
+                                    if (result.Success)
+                                    {
+                                        Console.WriteLine($"Tag {line.tag} version {line.version} successfully pushed.");
+                                    }
+                                    else
+                                    {
+                                        Console.WriteLine(JsonHelper.FormatJson(result));
+                                    }
                                 }
                             }
                         }
