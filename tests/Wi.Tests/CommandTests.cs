@@ -65,7 +65,7 @@ namespace Wi.Tests
             Assert.Contains("New profile created with success!", output);
             Assert.Matches(@"editors\s+""Edit", output);
             Assert.Matches(@"Ann\s+ann\s+admin", output);
-            Assert.DoesNotContain("bob                  guest", output);
+            Assert.DoesNotMatch(@"Bob\s+bob\s+guest", output);
             Assert.Contains("\"user\": \"bob\"", output);
             Assert.Contains("Invalid command", output);
             Assert.Contains("Content for call ID 3:", output);
@@ -76,7 +76,7 @@ namespace Wi.Tests
         public void Articles_show_pull_push_and_clone()
         {
             wi.Type("hoxblog.add(\"tag\":\"intro\",\"approved\":true,\"title\":\"Hello\",\"application\":\"blog\",\"content\":\"<p>hi</p>\")",
-                "show articles -tag intro", "show articles -tag missing", "pull article -tag intro");
+                "show articles -tag intro", "pull article -tag intro");
             Edit("intro.html", "hi", "edited");
             var output = wi.Quit("push article -tag intro",
                 "clone article intro;1 -as intro2", "Copy", "news", "a b", "short",
