@@ -76,8 +76,8 @@ namespace Wi.Tests
         {
             Type(lines);
             Type("quit");
-            process.WaitForExit(60000);
-            process.WaitForExit();
+            // The untimed wait, once the process has ended, lets the last output lines arrive.
+            if (process.WaitForExit(60000)) process.WaitForExit();
             return Output;
         }
 
