@@ -9,18 +9,23 @@ using System.Linq;
 namespace Wi.Cmd
 {
     /// <summary>
-    /// Console command over the "hoxblog" article store: builds a search from request.filter, then
-    /// acts on every match according to request.action.
+    /// Console command over an article store ("hoxblog" unless a subclass sets its own container):
+    /// builds a search from request.filter, then acts on every match according to request.action.
     /// </summary>
     public class Articles : BaseCmd, ICmd
     {
+        /// <summary>
+        /// The container searched and written; Documents and Features set their own.
+        /// </summary>
+        internal string ContainerName = "hoxblog";
+
         internal override void _run(dynamic request)
         {
             dynamic requestFilter = request.filter.ToString();
             dynamic qry = JsonConvert.DeserializeObject("{}");
 
             qry.document = JsonConvert.DeserializeObject("{}");
-            qry.container = "hoxblog";
+            qry.container = ContainerName;
 
             // Filter forms: "all" searches with an empty document, "-tag X" matches tag X, "a;b"
             // matches only tag "a", and any other text matches the application field.
@@ -95,7 +100,7 @@ namespace Wi.Cmd
 
                                     article.content = file;
 
-                                    var pushReponse = svc.Update(new UpdateRequest("hoxblog", article));
+                                    var pushReponse = svc.Update(new UpdateRequest(ContainerName, article));
                                     if (pushReponse.Success)
                                     {
                                         Console.WriteLine(string.Format("Article {0} successfully pushed.", article.tag));
@@ -158,9 +163,8 @@ namespace Wi.Cmd
                 Console.WriteLine("Short Summary:");
                 c.resume = Console.ReadLine();
 
-                // The insert goes to the "hoxblog" container that was searched; only success is
-                // reported.
-                var res = svc.Add(new InsertRequest("hoxblog", c));
+                // The insert goes to the container that was searched; only success is reported.
+                var res = svc.Add(new InsertRequest(ContainerName, c));
 
                 if (res.Success)
                 {

@@ -103,6 +103,8 @@ namespace RalsaFenDbService
                     return Ok(Add(container, (string)body["storageType"], document));
                 case "wi/newprofile":
                     return Ok(Add("profiles", (string)body["storageType"], document));
+                case "syvotix/newuser":
+                    return Ok(Add("users", (string)body["storageType"], document));
                 case "ho/update":
                     var stored = Docs(container).FirstOrDefault(d => JToken.DeepEquals(d["_id"], document?["_id"]));
                     if (stored == null) return Fail($"No document with _id {document?["_id"]} in {container}.");

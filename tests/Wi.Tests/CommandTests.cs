@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -70,6 +71,62 @@ namespace Wi.Tests
             Assert.Contains("Invalid command", output);
             Assert.Contains("Content for call ID 3:", output);
             Assert.Contains("\"document\":{\"name\":\"Bob\"", output);
+        }
+
+        [Fact]
+        public void Container_get_update_and_set()
+        {
+            var output = wi.Quit(
+                "shoes.add(\"_id\":\"s1\",\"name\":\"boot\",\"size\":\"42\")",
+                "shoes.add(\"_id\":\"s2\",\"name\":\"clog\",\"size\":\"40\")",
+                "update shoes -set color -to red",
+                "update shoes -set size -to 44 -filter(\"name\":\"boot\")",
+                "update shoes -id s2 -set size -to 39",
+                "update shoes -id s9 -set size -to 1",
+                "set shoes -id s2", "", "38", "",
+                "get shoes -id s1", "get shoes -id s2");
+            Assert.Contains("Document s1 of shoes successfully updated.", output);
+            Assert.Contains("name (clog):", output);
+            Assert.Contains("size (39):", output);
+            Assert.Contains("color (red):", output);
+            Assert.Contains("\"Results\": []", output);
+            Assert.Matches(@"""_id"": ""s1"",\s*""name"": ""boot"",\s*""size"": ""44"",\s*""color"": ""red""", output);
+            Assert.Matches(@"""_id"": ""s2"",\s*""name"": ""clog"",\s*""size"": ""38"",\s*""color"": ""red""", output);
+        }
+
+        [Fact]
+        public void Documents_and_features_over_their_own_containers()
+        {
+            wi.Type("hoxdocs.add(\"tag\":\"guide\",\"approved\":true,\"title\":\"Guide\",\"application\":\"web\",\"content\":\"<p>old</p>\")",
+                "hoxfeatures.add(\"tag\":\"dark\",\"approved\":false,\"title\":\"Dark mode\",\"application\":\"web\",\"content\":\"x\")",
+                "show docs", "pull doc guide;1", "edit doc guide;1");
+            Edit("guide.html", "old", "new");
+            var output = wi.Quit("push document guide;1", "show features", "hoxdocs.search(\"tag\":\"guide\")");
+            Assert.Single(Regex.Matches(output, @"guide\s+True\s+Guide"));
+            Assert.Single(Regex.Matches(output, @"dark\s+False\s+Dark mode"));
+            Assert.Contains("Article guide successfully pushed.", output);
+            Assert.Contains("\"content\": \"<p>new</p>\"", output);
+        }
+
+        [Fact]
+        public void A_new_user_is_listed()
+        {
+            var output = wi.Quit("new user ann secret", "show users");
+            Assert.Contains("New user created with success!", output);
+            Assert.Matches(@"\n\s+ann\s", output);
+        }
+
+        [Fact]
+        public void A_folder_backup_and_a_missing_folder()
+        {
+            Directory.CreateDirectory(Path.Combine(wi.Folder, "src", "sub"));
+            File.WriteAllText(Path.Combine(wi.Folder, "src", "a.txt"), "a");
+            File.WriteAllText(Path.Combine(wi.Folder, "src", "sub", "b.txt"), "b");
+            var output = wi.Quit("dir backup src dst", "dir backup gone dst2");
+            Assert.Equal("b", File.ReadAllText(Path.Combine(wi.Folder, "dst", "sub", "b.txt")));
+            Assert.Equal("a", File.ReadAllText(Path.Combine(wi.Folder, "dst", "a.txt")));
+            Assert.Contains("Folder gone not found.", output);
+            Assert.False(Directory.Exists(Path.Combine(wi.Folder, "dst2")));
         }
 
         [Fact]
