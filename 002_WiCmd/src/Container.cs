@@ -26,6 +26,12 @@ namespace Wi.Cmd
                 res = svc.GetById(new SearchRequest(container, new { _id = option }, true));
             }
 
+            if (res == null)
+            {
+                Util.Oops();
+                return;
+            }
+
             // A failed search, or one that finds nothing, is printed as it came.
             if (request.action.ToString() == "get" || !res.Success || res.Results == null || res.Results.Length == 0)
             {
