@@ -117,6 +117,32 @@ namespace Wi.Tests
         }
 
         [Fact]
+        public void Customers_show_update_their_documents_and_delete()
+        {
+            var output = wi.Quit(
+                "customers.add(\"_id\":\"c1\",\"name\":\"Ann\")",
+                "customers.add(\"_id\":\"c2\",\"name\":\"Bob\")",
+                "orders.add(\"_id\":\"o1\",\"customer\":\"c1\",\"status\":\"new\")",
+                "orders.add(\"_id\":\"o2\",\"customer\":\"c2\",\"status\":\"new\")",
+                "show customers -filter(\"name\":\"Bob\")",
+                "update customers -id c1 orders status -to paid",
+                "update customers -id c9 orders status -to lost",
+                "orders.search()",
+                "update customers orders note -to seen",
+                "delete customers -id c1", "show customers", "orders.search(\"note\":\"seen\")");
+            Assert.Matches(@"""Results"": \[\s*\{\s*""_id"": ""c2"",\s*""name"": ""Bob""\s*\}\s*\]", output);
+            Assert.Matches(@"""_id"": ""o1"",\s*""customer"": ""c1"",\s*""status"": ""paid""\s*\}", output);
+            Assert.Matches(@"""_id"": ""o2"",\s*""customer"": ""c2"",\s*""status"": ""new""\s*\}", output);
+            Assert.Contains("\"Results\": []", output);
+            Assert.DoesNotContain("lost", output);
+            Assert.Contains("Document o2 of orders successfully updated.", output);
+            Assert.Matches(@"""status"": ""paid"",\s*""note"": ""seen""\s*\},\s*\{\s*""_id"": ""o2""", output);
+            Assert.Contains("\"Result\": \"1\"", output);
+            Assert.DoesNotContain("\"name\": \"Ann\"", output);
+            Assert.Equal(2, Regex.Matches(output, @"""name"": ""Bob""").Count);
+        }
+
+        [Fact]
         public void A_folder_backup_and_a_missing_folder()
         {
             Directory.CreateDirectory(Path.Combine(wi.Folder, "src", "sub"));
