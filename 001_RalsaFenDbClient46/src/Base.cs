@@ -50,9 +50,9 @@ namespace RalsaFen.Db.Client46
 
         req.AddJsonBody( JsonConvert.SerializeObject( request ) );
 
-        // A reply body that is not valid JSON for T throws here and ends as an unsuccessful
-        // result.
-        return JsonConvert.DeserializeObject<T>( Service.Execute( req ).Content );
+        // A reply body that is not valid JSON for T, or a transport error, throws here and ends
+        // as an unsuccessful result.
+        return JsonConvert.DeserializeObject<T>( Content( Service.Execute( req ) ) );
       }
       catch ( Exception ex )
       {
@@ -86,7 +86,7 @@ namespace RalsaFen.Db.Client46
         else
           req.AddJsonBody( request );
 
-        return JsonConvert.DeserializeObject<SearchResult>( Service.Execute( req ).Content );
+        return JsonConvert.DeserializeObject<SearchResult>( Content( Service.Execute( req ) ) );
       }
       catch ( Exception ex )
       {
@@ -103,7 +103,7 @@ namespace RalsaFen.Db.Client46
         // The request is sent as given, with no secret key or storage type added.
         req.AddJsonBody( request );
 
-        return JsonConvert.DeserializeObject<BasicResponse>( Service.Execute( req ).Content );
+        return JsonConvert.DeserializeObject<BasicResponse>( Content( Service.Execute( req ) ) );
       }
       catch ( Exception ex )
       {
@@ -120,12 +120,21 @@ namespace RalsaFen.Db.Client46
         request.secretkey = _apiSecret;
         req.AddJsonBody( JsonConvert.SerializeObject( request ) );
 
-        return JsonConvert.DeserializeObject<SearchResult>( Service.Execute( req ).Content );
+        return JsonConvert.DeserializeObject<SearchResult>( Content( Service.Execute( req ) ) );
       }
       catch ( Exception ex )
       {
         return new SearchResult { Success = false, Error = ex.Message };
       }
+    }
+
+    // The reply body. A request that failed in transport (no service, a timeout) has none, so
+    // its error is thrown for the caller's catch to report.
+    static string Content( IRestResponse response )
+    {
+      if ( response.ErrorException != null )
+        throw response.ErrorException;
+      return response.Content;
     }
 
     //

@@ -163,13 +163,17 @@ namespace Wi.Cmd
                 Console.WriteLine("Short Summary:");
                 c.resume = Console.ReadLine();
 
-                // The insert goes to the container that was searched; only success is reported.
+                // The insert goes to the container that was searched; a failure prints the reply.
                 var res = svc.Add(new InsertRequest(ContainerName, c));
 
                 if (res.Success)
                 {
                     Console.WriteLine(saveString);
 
+                }
+                else
+                {
+                    Console.WriteLine(JsonHelper.FormatJson(res));
                 }
 
             }

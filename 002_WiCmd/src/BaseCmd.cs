@@ -51,12 +51,17 @@ namespace Wi.Cmd
         {
             var spinner = new Spinner(200);
             if (spin) spinner.Start();
-            // If parsing or the command throws, Stop and Dispose are skipped and the spinner keeps
-            // going.
-            _run(JsonConvert.DeserializeObject(request));
-            if (spin) spinner.Stop();
+            // Stopped and disposed also when parsing or the command throws.
+            try
+            {
+                _run(JsonConvert.DeserializeObject(request));
+            }
+            finally
+            {
+                if (spin) spinner.Stop();
 
-            spinner.Dispose();
+                spinner.Dispose();
+            }
         }
 
         public BasicResponse Get(string request, bool spin = true)

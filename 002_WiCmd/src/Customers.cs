@@ -18,7 +18,7 @@ namespace Wi.Cmd
             // show and update send the selection as "id", the other actions as "filter"; null
             // selects every customer.
             string selection = action == "show" || action == "update" ? (string)request.id : (string)request.filter;
-            // "update customers -id X" sends X as the option, and "id" then holds the rest of the line.
+            // "update customers -id X" sends X as the option too; "id" holds it as {"_id": X}.
             object filter = action == "update" && option != "all" ? new { _id = option } : selection == null ? null : JsonConvert.DeserializeObject(selection);
 
             if (action == "delete")

@@ -19,9 +19,9 @@ namespace Wi.Cmd
                 {
                     var user = request.u.ToString();
                     var pwd = request.p.ToString();
-                    // The cast throws if g is missing from the request; a failed login here
-                    // falls through to the key file or the prompt.
-                    if (this.PerformLogin(user, pwd, (bool)request.g))
+                    // A missing g keeps no key file; a failed login here falls through to the
+                    // key file or the prompt.
+                    if (this.PerformLogin(user, pwd, request.g == true))
                         return;
                 };
             }
@@ -106,9 +106,16 @@ namespace Wi.Cmd
                     Response = resp;
                     if (persist)
                     {
-                        var writer = new StreamWriter(File.Create(Path.Combine(BasePath, "RalsaFen.K")));
-                        writer.WriteLine(IwCript.Encrypt(Secretkey));
-                        writer.Dispose();
+                        // A key file that can't be written is reported, and the login still stands.
+                        try
+                        {
+                            using (var writer = new StreamWriter(File.Create(Path.Combine(BasePath, "RalsaFen.K"))))
+                                writer.WriteLine(IwCript.Encrypt(Secretkey));
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex.Message);
+                        }
                     }
                     Console.WriteLine("Your are now logged in.");
                     return true;

@@ -81,7 +81,8 @@ namespace Wi
 
                 // Environment.Exit never returns, so the break that follows is never reached; the
                 // while condition is the only other way out.
-                if (command == "quit")
+                // The end of piped input leaves as quit does.
+                if (command == "quit" || command == null)
                 {
                     Console.WriteLine("Exiting...");
                     System.Environment.Exit(0);
@@ -349,9 +350,9 @@ namespace Wi
                                     // case-sensitively, so "new Profile" falls to Oops.
                                     switch (commArr[i + 1])
                                     {
-                                        // Needs at least three tokens; "new profile" alone indexes
-                                        // past the end and throws.
-                                        case "profile": if (commArr.Count > i + 3) { fac.Get("NewProfile").Run(ToStr(new { action = commArr[i].ToLower(), name = commArr[i + 2], description = commArr[i + 3] }),true); continue; } else { fac.Get("NewProfile").Run(ToStr(new { action = commArr[i].ToLower(), name = commArr[i + 2], description = "" }),true); } continue;
+                                        // Needs at least three tokens; "new profile" alone falls to
+                                        // Oops.
+                                        case "profile": if (commArr.Count > i + 3) { fac.Get("NewProfile").Run(ToStr(new { action = commArr[i].ToLower(), name = commArr[i + 2], description = commArr[i + 3] }),true); continue; } else if (commArr.Count > i + 2) { fac.Get("NewProfile").Run(ToStr(new { action = commArr[i].ToLower(), name = commArr[i + 2], description = "" }),true); } else { Util.Oops(); } continue;
                                         case "user": if (commArr.Count > i + 3) { fac.Get("Users").Run(ToStr(new { action = commArr[i].ToLower(), username = commArr[i + 2], password = commArr[i + 3] }),true); continue; } else { Util.Oops(); } continue;
                                         case "feature": fac.Get("Features").Run(ToStr(new { action = commArr[i].ToLower(), option = commArr[i + 1], tag = GetNewTag(commArr, i), filter = GetFilter(commArr, i) }),true); continue;
 
@@ -372,7 +373,7 @@ namespace Wi
                                     {
                                         fac.Get("Customers").Run(ToStr(new { action = commArr[i].ToLower(), option = commArr[i + 3], label = commArr[i + 4], filter = commArr[i + 5], value = GetLongStrFromCommand(commArr, i + 7), id=GetFilter(command)}),true); continue;
                                     }
-                                    else if (commArr.Count > i + 4 && !commArr[i + 2].StartsWith("-id"))
+                                    else if (commArr.Count > i + 5 && !commArr[i + 2].StartsWith("-id"))
                                     {
                                         // Layout: update customers CONTAINER FIELD -to VALUE, so
                                         // the value is token 5 and option is always "all".
@@ -521,10 +522,10 @@ namespace Wi
                                                 int mqttport = 1883;
                                                 // Layout: enable mqtt USER PASS [PORT]; the port is
                                                 // parsed only when all three are given, and a
-                                                // non-numeric port throws.
+                                                // non-numeric port falls to Oops.
                                                 if (commArr.Count > (i + 4))
                                                 {
-                                                    mqttport = Convert.ToInt32(commArr[i + 4]);
+                                                    if (!int.TryParse(commArr[i + 4], out mqttport)) { Util.Oops(); continue; }
                                                     mqttServer = new MqttService(commArr[i + 2], commArr[i + 3], mqttport);
                                                 }
                                                 else if (commArr.Count > (i + 3))
@@ -550,9 +551,8 @@ namespace Wi
                                                 var httpIp = LocalIPAddress;
 
                                                 // Layout: enable web [IP] [PORT]; port is token 3
-                                                // and address token 2.
-                                                if (commArr.Count > (i + 3))
-                                                    httpPort = Convert.ToInt32(commArr[i + 3]);
+                                                // and address token 2. A non-numeric port falls to Oops.
+                                                if (commArr.Count > (i + 3) && !int.TryParse(commArr[i + 3], out httpPort)) { Util.Oops(); continue; }
 
                                                 if (commArr.Count > (i + 2))
                                                     httpIp = commArr[i + 2];
@@ -561,7 +561,7 @@ namespace Wi
                                                 webServer.Start(httpIp, httpPort); 
 
                                                 if (webServer != null)
-                                                    Console.WriteLine("Api Server started on {0}:{1} ", LocalIPAddress, httpPort);
+                                                    Console.WriteLine("Api Server started on {0}:{1} ", httpIp, httpPort);
                                             }
                                             continue;
 
@@ -639,12 +639,12 @@ namespace Wi
                     {
                         if (readingLongParam) continue;
 
-                        if (commArr[i] == "-f")
+                        if (commArr[i] == "-f" && i + 1 < commArr.Count)
                         {
                             Console.WriteLine("\r\n save to file " + commArr[i+1]);
                         }
 
-                        if (commArr[i] == "-lf")
+                        if (commArr[i] == "-lf" && i + 1 < commArr.Count)
                         {
                             Console.WriteLine("\r\n load from file " + commArr[i+1]);
                         }
@@ -713,9 +713,8 @@ namespace Wi
             {
                 if (x.Contains("-id"))
                 {
-                    // Everything after "-id" to the end of the line becomes the id, including any
-                    // later words.
-                    return "{\"_id\":\"" + x.Substring((x.IndexOf("-id") + 3), (x.Length - (x.IndexOf("-id")) - 3)).Trim() + "\"}";
+                    // The word after "-id" becomes the id; later words are not part of it.
+                    return "{\"_id\":\"" + x.Substring((x.IndexOf("-id") + 3), (x.Length - (x.IndexOf("-id")) - 3)).Trim().Split(' ')[0] + "\"}";
                 }
                 else return null;
             }

@@ -36,6 +36,13 @@ namespace Wi.Tests
             Assert.False(refused.Success);
             Assert.Equal("Invalid secret key.", refused.Error);
             Assert.False(new Client(null, service.Url).Login(new LoginRequest { email = "dev@ralsafen.example", password = "nope" }).Success);
+
+            // With no service on the port each way of calling answers Success false with the error.
+            var gone = new Client(StorageType.Service, login.Result, "http://127.0.0.1:" + Paths.FreePort());
+            Assert.NotNull(gone.Add(new InsertRequest("shoes", new { name = "boot" })).Error);
+            Assert.NotNull(gone.Search(new SearchRequest("shoes", null, true)).Error);
+            Assert.NotNull(gone.Login(new LoginRequest { email = "dev@ralsafen.example", password = "dev-password" }).Error);
+            Assert.NotNull(gone.SearchCall(RestSharp.Method.PUT, "Ho/Logs", new SearchRequest("shoes", null)).Error);
         }
     }
 }

@@ -59,11 +59,11 @@ namespace Wi.Tests
                 "users.add(\"name\":\"Ann\",\"user\":\"ann\",\"profile\":\"admin\")",
                 "users.add(\"name\":\"Bob\",\"user\":\"bob\",\"profile\":\"guest\")",
                 "show containers", "show containers other",
-                "new profile editors \"Edit pages\"", "show profiles", "show profiles nobody",
+                "new profile", "new profile editors \"Edit pages\"", "show profiles", "show profiles nobody",
                 "show users admin", "list users", "frobnicate",
                 "show logs " + today, "3", "Q");
             Assert.Matches(@"users\s+service\s+2 documents", output);
-            Assert.Contains("New profile created with success!", output);
+            Assert.Contains("Oops! The request could not be completed.\ndev@Wi>New profile created with success!", output);
             Assert.Matches(@"editors\s+""Edit", output);
             Assert.Matches(@"Ann\s+ann\s+admin", output);
             Assert.DoesNotMatch(@"Bob\s+bob\s+guest", output);
@@ -125,12 +125,14 @@ namespace Wi.Tests
                 "orders.add(\"_id\":\"o1\",\"customer\":\"c1\",\"status\":\"new\")",
                 "orders.add(\"_id\":\"o2\",\"customer\":\"c2\",\"status\":\"new\")",
                 "show customers -filter(\"name\":\"Bob\")",
+                "update customers orders status -to",
                 "update customers -id c1 orders status -to paid",
                 "update customers -id c9 orders status -to lost",
                 "orders.search()",
                 "update customers orders note -to seen",
                 "delete customers -id c1", "show customers", "orders.search(\"note\":\"seen\")");
             Assert.Matches(@"""Results"": \[\s*\{\s*""_id"": ""c2"",\s*""name"": ""Bob""\s*\}\s*\]", output);
+            Assert.Contains("Please review your command:", output);
             Assert.Matches(@"""_id"": ""o1"",\s*""customer"": ""c1"",\s*""status"": ""paid""\s*\}", output);
             Assert.Matches(@"""_id"": ""o2"",\s*""customer"": ""c2"",\s*""status"": ""new""\s*\}", output);
             Assert.Contains("\"Results\": []", output);

@@ -64,8 +64,9 @@ namespace Wi.Tests
         {
             using var service = new StandIn();
             using var wi = new WiRun(WiRun.Install(service), Login);
-            var output = wi.Quit("help", "?");
-            Assert.Equal(2, output.Split("show containers [TYPE]").Length - 1);
+            var output = wi.Quit("help", "?", "help -f");
+            Assert.Equal(3, output.Split("show containers [TYPE]").Length - 1);
+            Assert.Contains("dev@Wi>Exiting...", output);
         }
 
         [Fact]
@@ -74,7 +75,7 @@ namespace Wi.Tests
             using var service = new StandIn();
             var port = Paths.FreePort();
             using var broker = new WiRun(WiRun.Install(service, mqttPort: port), Login);
-            broker.Type($"enable mqtt guest guest {port}", "listen cmd");
+            broker.Type("enable mqtt guest guest port", $"enable mqtt guest guest {port}", "listen cmd");
             Assert.True(broker.WaitFor("Subscribed to run bash commands from CMD queue"), broker.Output);
             using var exec = new WiRun(WiRun.Install(service, mqttPort: port), Login);
             exec.Type("listen exec");
@@ -100,12 +101,17 @@ namespace Wi.Tests
             using var service = new StandIn();
             var port = Paths.FreePort();
             using var wi = new WiRun(WiRun.Install(service), Login);
-            wi.Type($"enable web 127.0.0.1 {port}");
+            wi.Type("enable web 127.0.0.1 port", $"enable web 127.0.0.1 {port}");
             Assert.True(wi.WaitFor("Api Server started"), wi.Output);
+            Assert.Contains("Oops!", wi.Output);
 
             using var http = new HttpClient();
             var reply = await http.PostAsync($"http://127.0.0.1:{port}/environment", new StringContent("{\"environment\":\"tst\"}"));
             Assert.Contains("\"Result\":\"1\"", await reply.Content.ReadAsStringAsync());
+            // A login with no g keeps no key file.
+            reply = await http.PostAsync($"http://127.0.0.1:{port}/login", new StringContent("{\"u\":\"dev@ralsafen.example\",\"p\":\"dev-password\"}"));
+            Assert.Contains("\"Success\":true", await reply.Content.ReadAsStringAsync());
+            Assert.False(File.Exists(Path.Combine(wi.Folder, "RalsaFen.K")));
 
             wi.Type("disable web");
             Assert.True(wi.WaitFor("Api Server stopped."), wi.Output);

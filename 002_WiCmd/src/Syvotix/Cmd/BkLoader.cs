@@ -284,12 +284,16 @@ namespace Syvotix.Cmd
                 c.searchtags = Console.ReadLine();
                 Console.WriteLine("Short Summary:");
                 c.resume = Console.ReadLine();
-                // A failed insert is reported by nothing at all. The caller still writes the local
-                // file under the new tag.
+                // A failed insert prints the reply. The caller still writes the local file under
+                // the new tag.
                 var res = svc.Add(new InsertRequest("hoxshi", c));
                 if (res.Success)
                 {
                     Console.WriteLine(s);
+                }
+                else
+                {
+                    Console.WriteLine(JsonHelper.FormatJson(res));
                 }
             }
         }
@@ -314,7 +318,7 @@ namespace Syvotix.Cmd
 
         /// <summary>
         /// Deletes by _id alone, so it removes exactly the entry returned by the search. A failed
-        /// delete prints nothing.
+        /// delete prints the reply.
         /// </summary>
         private void RemoveTag(dynamic c) {
             string s = string.Format("{0} has been deleted. ", c.tag);
@@ -323,11 +327,15 @@ namespace Syvotix.Cmd
             {
                 Console.WriteLine(s);
             }
+            else
+            {
+                Console.WriteLine(JsonHelper.FormatJson(response));
+            }
         }
 
         /// <summary>
         /// Prompts for a numeric call ID, prints that log entry's content, and asks again. Any text
-        /// that is not a number ends the loop.
+        /// that is not the ID of a loaded entry ends the loop.
         /// </summary>
         internal void ReadLogDetails()
         {
@@ -335,11 +343,11 @@ namespace Syvotix.Cmd
             Console.Write("[Q] quit  [ID] display details:");
             string s = Console.ReadLine();
             int r;
-            if (int.TryParse(s, out r))
+            if (int.TryParse(s, out r) && r >= 0 && r < obj.Results.Length)
             {
                 Console.WriteLine("Content for call ID {0}:", s);
                 // The number is used directly as an index into obj.Results, which must already
-                // hold the log entries. An ID beyond the list throws.
+                // hold the log entries.
                 Console.WriteLine(obj.Results[r].content);
                 // Each valid ID adds one level of recursion until the user leaves.
                 ReadLogDetails();
