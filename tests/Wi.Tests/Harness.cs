@@ -129,7 +129,7 @@ namespace Wi.Tests
         public static string Install(StandIn production, StandIn sandbox = null, int mqttPort = 1883)
         {
             var folder = Path.Combine(Root, Guid.NewGuid().ToString("N"));
-            var from = Paths.Output("003_Wi");
+            var from = Paths.Output("Wi");
             foreach (var dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
                 Directory.CreateDirectory(dir.Replace(from, folder));
             foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
