@@ -27,8 +27,7 @@ namespace RalsaFen.Db.Client46
             {
                 if (!string.IsNullOrEmpty(JsonData))
                 {
-                    var body = JsonConvert.DeserializeObject<BasicJson>(JsonData);
-                    return body;
+                    return JsonConvert.DeserializeObject<BasicJson>(JsonData);
                 }
                 // Empty or null JsonData gives an object whose fields are all null, never null
                 // itself.

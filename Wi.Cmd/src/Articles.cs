@@ -33,13 +33,11 @@ namespace Wi.Cmd
             {
                 if (requestFilter.StartsWith("-tag"))
                 {
-                    var tags = requestFilter.Replace("-tag ", "");
-                    qry.document.tag = tags;
+                    qry.document.tag = requestFilter.Replace("-tag ", "");
                 }
                 else if (requestFilter.Contains(";"))
                 {
-                    dynamic tag_parts = requestFilter.Split(";"[0])[0];
-                    qry.document.tag = tag_parts;
+                    qry.document.tag = requestFilter.Split(';')[0];
                 }
                 else
                 {
@@ -96,9 +94,7 @@ namespace Wi.Cmd
                                 // from the current search are pushed, never extra local files.
                                 if(pushPath != null && File.Exists(pushPath))
                                 {
-                                    string file = File.ReadAllText(pushPath);
-
-                                    article.content = file;
+                                    article.content = File.ReadAllText(pushPath);
 
                                     var pushReponse = svc.Update(new UpdateRequest(ContainerName, article));
                                     if (pushReponse.Success)
@@ -146,9 +142,7 @@ namespace Wi.Cmd
         {
             if(newtag != null)
             {
-                string message = "{0} saved as {1}";
-
-                var saveString = string.Format(message, c.tag, newtag);
+                var saveString = string.Format("{0} saved as {1}", c.tag, newtag);
 
                 // Clearing _id lets the insert create a new record instead of reusing the source
                 // id.

@@ -32,9 +32,7 @@ namespace Wi.Cmd
         {
             get
             {
-                string executableLocation = Path.GetFullPath(Directory.GetCurrentDirectory());
-
-                return executableLocation;
+                return Path.GetFullPath(Directory.GetCurrentDirectory());
             }
         }
         /// <summary>

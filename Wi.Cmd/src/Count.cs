@@ -7,7 +7,6 @@ namespace Wi.Cmd
     {
         internal override void _run(dynamic request)
         {
-            IClient svc = this.svc;
             // The number of matches comes back as the one item of Results.
             Console.WriteLine(JsonHelper.FormatJson(svc.Count(new SearchRequest((string) request.container, request.filter, true))));
         }

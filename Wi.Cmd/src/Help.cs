@@ -10,11 +10,11 @@ namespace Wi.Cmd
         internal override void _run(dynamic request)
         {
             // help.txt ships in the program's folder; the lines are read lazily.
-            var lines = System.IO.File.ReadLines(Path.Combine(AppContext.BaseDirectory, "help.txt"));
+            var lines = File.ReadLines(Path.Combine(AppContext.BaseDirectory, "help.txt"));
 
             foreach (var line in lines)
             {
-                Console.WriteLine(line.ToString());
+                Console.WriteLine(line);
             }
         }
     }

@@ -72,7 +72,7 @@ namespace Wi.Cmd
                     // as the storage type to match.
                     switch (request.filter.ToString())
                     {
-                        case string str when str == "all":
+                        case "all":
                             metaData.storageType = null;
                             break;
 
@@ -121,7 +121,7 @@ namespace Wi.Cmd
                     {
                         // "all" leaves document null so every action is returned; any other value
                         // becomes document.application.
-                        case string str when str == "all":
+                        case "all":
                             metaData.document = null;
                             break;
 
@@ -173,7 +173,7 @@ namespace Wi.Cmd
 					metaData.document = JsonConvert.DeserializeObject("{}");
                     switch (request.filter.ToString())
                     {
-                        case string str when str == "all":
+                        case "all":
                             // Stored in the field, not a local, so ReadLogDetails can reach the
                             // same results after the listing.
                             this.obj = svc.SearchCall(Method.PUT, "Ho/Logs", metaData);

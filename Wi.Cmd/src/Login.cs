@@ -23,7 +23,7 @@ namespace Wi.Cmd
                     // key file or the prompt.
                     if (this.PerformLogin(user, pwd, request.g == true))
                         return;
-                };
+                }
             }
 
             var file = Path.Combine(BasePath, "RalsaFen.K");
@@ -119,7 +119,7 @@ namespace Wi.Cmd
                     }
                     Console.WriteLine("Your are now logged in.");
                     return true;
-                };
+                }
                 Console.WriteLine(resp.Error);
             }
             catch (Exception)

@@ -23,7 +23,7 @@ namespace Wi.Cmd
             
             // A null result means the call itself failed, which is reported separately from a
             // service-side failure.
-            SearchResult sr = (SearchResult)svc.SearchCall(Method.POST, "Wi/ListProfiles", dbRequest);
+            SearchResult sr = svc.SearchCall(Method.POST, "Wi/ListProfiles", dbRequest);
             if (sr != null)
             {
                 if (sr.Success)

@@ -22,7 +22,7 @@ namespace Wi.Cmd {
           .FirstOrDefault();
         // Any exception is swallowed, so the pre-built response stays and startup carries on even
         // when the server can't be reached.
-        response = svc.BasicCall(global::RestSharp.Method.PUT, "Wi/CheckForCliUpdates", new { version, mac });
+        response = svc.BasicCall(RestSharp.Method.PUT, "Wi/CheckForCliUpdates", new { version, mac });
       } catch {
       }
       spinner.Stop();

@@ -7,7 +7,6 @@ namespace Wi.Cmd
     {
         internal override void _run(dynamic request)
         {
-            IClient svc = this.svc;
             // The container is cast to string before the constructor call; the filter stays
             // dynamic, and the third argument is always true.
             Console.WriteLine(JsonHelper.FormatJson(svc.Search(new SearchRequest((string) request.container, request.filter, true))));

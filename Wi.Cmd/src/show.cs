@@ -7,7 +7,7 @@ namespace Wi.Cmd
         internal override void _run(dynamic request)
         {
             // The request's objects are converted to a string and used as the name handed to Loader.
-            new Loader().Load(request.objects.ToString().ToString(), "show", request);
+            new Loader().Load(request.objects.ToString(), "show", request);
         }
     }
 }

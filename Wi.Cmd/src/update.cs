@@ -7,7 +7,6 @@ namespace Wi.Cmd
     {
         internal override void _run(dynamic request)
         {
-            IClient svc = this.svc;
             // The request filter is passed as the document to store in the container.
             Console.WriteLine(JsonHelper.FormatJson(svc.Update(new UpdateRequest(container: (string)request.container, document: request.filter))));
         }

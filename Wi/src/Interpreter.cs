@@ -126,7 +126,7 @@ namespace Wi
 
                     // Runs of spaces yield empty pieces, which are dropped, so "show  articles"
                     // gives the same tokens as "show articles".
-                    foreach (string sg in command.Split(" ".ToArray()[0]))
+                    foreach (string sg in command.Split(' '))
                         if (!string.IsNullOrWhiteSpace(sg))
                             commArr.Add(sg);
                 }
@@ -508,7 +508,7 @@ namespace Wi
                                             break;
                                         default: Util.Oops(); break;
                                     }
-                                };
+                                }
                                 continue;
 
                             case "enable":
@@ -617,7 +617,7 @@ namespace Wi
                                     string n = commArr[i];
 
                                     n = n.Substring((n.IndexOf(".") + 1), (n.Length - (n.IndexOf(".") + 1)));
-                                    string c = commArr[i].Split(".".ToArray()[0])[0];
+                                    string c = commArr[i].Split('.')[0];
 
                                     // Assumes the line ends with ")"; the length arithmetic drops
                                     // the last character after the opening parenthesis.
@@ -684,8 +684,7 @@ namespace Wi
         {
             get
             {
-                IPHostEntry host;
-                host = Dns.GetHostEntry(Dns.GetHostName());
+                IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
                 foreach (IPAddress ip in host.AddressList)
                 {
                     if (ip.AddressFamily == AddressFamily.InterNetwork)

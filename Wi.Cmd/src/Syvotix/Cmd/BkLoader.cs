@@ -26,16 +26,11 @@ namespace Syvotix.Cmd
             SearchResult res;
             if (action == "users")
             {
-                var x = request.filter.ToString();
-                if (x is string filter && filter == "all")
-                {
-                    
-                }
-                else
+                if (request.filter.ToString() != "all")
                 {
                     pesq.document.profile = request.filter.ToString();
                 }
-                res = (SearchResult)svc.SearchCall(Method.PUT, "Syvotix/ListUsers", pesq);
+                res = svc.SearchCall(Method.PUT, "Syvotix/ListUsers", pesq);
                 if (res != null)
                 {
                     if (res.Success)
@@ -60,7 +55,7 @@ namespace Syvotix.Cmd
             }
             else if (action == "app" || action == "apps")
             {
-                tag = (string)request.filter.ToString();
+                tag = request.filter.ToString();
                 if (tag == "all")
                 {
                     // For "all", the document is set to null so the page search is sent with no
@@ -86,7 +81,7 @@ namespace Syvotix.Cmd
                         pesq.document.application = request.filter.ToString();
                     }
                 }
-                res = (SearchResult)svc.SearchCall(Method.PUT, "Ho/Shis", pesq);
+                res = svc.SearchCall(Method.PUT, "Ho/Shis", pesq);
                 if (res != null)
                 {
                     if (res.Success)
@@ -170,7 +165,7 @@ namespace Syvotix.Cmd
             }
             else if (action == "template" || action == "templates")
             {
-                tag = (string)request.filter.ToString();
+                tag = request.filter.ToString();
                 pesq.document = JsonConvert.DeserializeObject(@"{}");
 
                 if (tag == "all")
@@ -190,7 +185,7 @@ namespace Syvotix.Cmd
                 }
                 // Every template search carries template = true, including the "all" case.
                 pesq.document.template = true;
-                res = (SearchResult)svc.SearchCall(Method.PUT, "Ho/Templates", pesq);
+                res = svc.SearchCall(Method.PUT, "Ho/Templates", pesq);
                 if (res != null)
                 {
                     if (res.Success)
