@@ -96,14 +96,14 @@ namespace Wi.Cmd
                                 {
                                     article.content = File.ReadAllText(pushPath);
 
-                                    var pushReponse = svc.Update(new UpdateRequest(ContainerName, article));
-                                    if (pushReponse.Success)
+                                    var pushResponse = svc.Update(new UpdateRequest(ContainerName, article));
+                                    if (pushResponse.Success)
                                     {
                                         Console.WriteLine(string.Format("Article {0} successfully pushed.", article.tag));
                                     }
                                     else
                                     {
-                                        Console.WriteLine(JsonHelper.FormatJson(pushReponse));
+                                        Console.WriteLine(JsonHelper.FormatJson(pushResponse));
 
                                     }
 
@@ -138,27 +138,27 @@ namespace Wi.Cmd
             return full.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? full : null;
         }
 
-        private void CloneArticle(dynamic c, string newtag)
+        private void CloneArticle(dynamic article, string newtag)
         {
             if(newtag != null)
             {
-                var saveString = string.Format("{0} saved as {1}", c.tag, newtag);
+                var saveString = string.Format("{0} saved as {1}", article.tag, newtag);
 
                 // Clearing _id lets the insert create a new record instead of reusing the source
                 // id.
-                c.tag = newtag;
-                c._id = null;
+                article.tag = newtag;
+                article._id = null;
                 Console.WriteLine("Title:");
-                c.title = Console.ReadLine();
+                article.title = Console.ReadLine();
                 Console.WriteLine("Container:");
-                c.container = Console.ReadLine();
+                article.container = Console.ReadLine();
                 Console.WriteLine("Search tags:");
-                c.searchtags = Console.ReadLine();
+                article.searchtags = Console.ReadLine();
                 Console.WriteLine("Short Summary:");
-                c.resume = Console.ReadLine();
+                article.resume = Console.ReadLine();
 
                 // The insert goes to the container that was searched; a failure prints the reply.
-                var res = svc.Add(new InsertRequest(ContainerName, c));
+                var res = svc.Add(new InsertRequest(ContainerName, article));
 
                 if (res.Success)
                 {

@@ -14,7 +14,7 @@ namespace Wi.Cmd
     public class Loader : BaseCmd
     {
 
-		public SearchResult obj;
+		public SearchResult logs;
 
         public void Load(string action, string command, dynamic request)
         {
@@ -25,10 +25,10 @@ namespace Wi.Cmd
             switch (action)
             {
                 case "applications":
-                    SearchResult ac = svc.SearchCall(Method.PUT, "Ho/Apps", metaData);
-                    if (ac != null)
+                    SearchResult applications = svc.SearchCall(Method.PUT, "Ho/Apps", metaData);
+                    if (applications != null)
                     {
-                        if (ac.Success)
+                        if (applications.Success)
                         {
                             switch (command)
                             {
@@ -40,7 +40,7 @@ namespace Wi.Cmd
 
                                     Util.ChangeColor(Colours.w);
 
-                                    foreach (var item in ac.Results)
+                                    foreach (var item in applications.Results)
                                     {
                                         Console.WriteLine("{0,-30} {1,-30}", item.application, item.description);
                                     }
@@ -56,7 +56,7 @@ namespace Wi.Cmd
                         {
                             // When the service answers without success, the whole result is
                             // printed as formatted JSON so the operator sees what it sent back.
-                            Console.WriteLine(JsonHelper.FormatJson(ac));
+                            Console.WriteLine(JsonHelper.FormatJson(applications));
                         }
                     }
                     else
@@ -176,23 +176,23 @@ namespace Wi.Cmd
                         case "all":
                             // Stored in the field, not a local, so ReadLogDetails can reach the
                             // same results after the listing.
-                            this.obj = svc.SearchCall(Method.PUT, "Ho/Logs", metaData);
+                            this.logs = svc.SearchCall(Method.PUT, "Ho/Logs", metaData);
                             break;
 
                         default:
 							// The filter text goes to the service unchanged as hCreationDate, with
 							// no date parsing here.
 							metaData.document.hCreationDate = request.filter.ToString();
-                            this.obj = svc.SearchCall(Method.PUT, "Ho/Logs", metaData);
+                            this.logs = svc.SearchCall(Method.PUT, "Ho/Logs", metaData);
                             break;
                     }
 
-                    if (obj != null)
+                    if (logs != null)
                     {
-                        if (obj.Success)
+                        if (logs.Success)
                         {
-                            // The printed ID is the item's position in obj.Results, e.g. the third
-                            // row shows 2 and typing 2 opens obj.Results[2].
+                            // The printed ID is the item's position in logs.Results, e.g. the third
+                            // row shows 2 and typing 2 opens logs.Results[2].
                             int count = 0;
 
                             switch (command)
@@ -203,7 +203,7 @@ namespace Wi.Cmd
 
                                     Util.ChangeColor(Colours.w);
 
-                                    foreach (var l in obj.Results)
+                                    foreach (var l in logs.Results)
                                     {
                                         Console.WriteLine("{0,-5} {1,-30} {2, -20} {3,-30}", count, l.container, l.endpoint, l.date);
 
@@ -220,8 +220,8 @@ namespace Wi.Cmd
 										count++;
                                     }
 
-                                    // Needs obj set by this same "logs" run, since ReadLogDetails
-                                    // indexes obj.Results by the numbers just printed.
+                                    // Needs logs set by this same "logs" run, since ReadLogDetails
+                                    // indexes logs.Results by the numbers just printed.
                                     ReadLogDetails();
                                     break;
 
@@ -231,7 +231,7 @@ namespace Wi.Cmd
                         }
                         else
                         {
-                            Console.WriteLine(JsonHelper.FormatJson(obj));
+                            Console.WriteLine(JsonHelper.FormatJson(logs));
                         }
                     }
                     else
@@ -252,11 +252,11 @@ namespace Wi.Cmd
 			int intResult;
 			// Only a whole number from 0 up to Results.Length - 1 opens an entry; "Q", empty input
 			// or anything else ends the prompt, so quitting needs no special case.
-			if (int.TryParse(cmd, out intResult) && intResult >= 0 && intResult < obj.Results.Length)
+			if (int.TryParse(cmd, out intResult) && intResult >= 0 && intResult < logs.Results.Length)
 			{
 				Console.WriteLine("Content for call ID {0}:", cmd);
 
-				Console.WriteLine(obj.Results[intResult].content);
+				Console.WriteLine(logs.Results[intResult].content);
 
                 // Calls itself after each entry so the user can open several in turn; every entry
                 // opened adds one stack frame until a non-matching input returns.

@@ -612,22 +612,23 @@ namespace Wi
                             default:
                                 if (commRgx)
                                 {
-                                    // For a line like `customers.search("name":"x")`, c becomes
-                                    // "customers", n becomes "search" and f becomes `"name":"x"`.
-                                    string n = commArr[i];
+                                    // For a line like `customers.search("name":"x")`, container
+                                    // becomes "customers", name becomes "search" and filter becomes
+                                    // `"name":"x"`.
+                                    string name = commArr[i];
 
-                                    n = n.Substring((n.IndexOf(".") + 1), (n.Length - (n.IndexOf(".") + 1)));
-                                    string c = commArr[i].Split('.')[0];
+                                    name = name.Substring((name.IndexOf(".") + 1), (name.Length - (name.IndexOf(".") + 1)));
+                                    string container = commArr[i].Split('.')[0];
 
                                     // Assumes the line ends with ")"; the length arithmetic drops
                                     // the last character after the opening parenthesis.
-                                    string f = n.Substring(n.IndexOf("(") + 1, (n.Length - (n.IndexOf("(")) - 2));
-                                    n = n.Replace("(" + f + ")", "");
+                                    string filter = name.Substring(name.IndexOf("(") + 1, (name.Length - (name.IndexOf("(")) - 2));
+                                    name = name.Replace("(" + filter + ")", "");
                                     // The filter text is placed inside braces as-is, so it must
                                     // already be valid JSON pairs.
-                                    f = "{\"container\":\"" + c + "\", \"filter\":{" + f + "}}";
+                                    filter = "{\"container\":\"" + container + "\", \"filter\":{" + filter + "}}";
 
-                                    fac.Get(n).Run(f,true);
+                                    fac.Get(name).Run(filter,true);
                                 }
                                 else
                                     fac.Get(commArr[i]).Run(ToStr(commArr),true);
@@ -700,20 +701,20 @@ namespace Wi
         /// Builds a JSON filter from the raw line: "-filter(\"a\":\"b\")" gives {"a":"b"}, and "...
         /// -id 42" gives {"_id":"42"}; with neither it returns null.
         /// </summary>
-        internal string GetFilter(string x)
+        internal string GetFilter(string line)
         {
-            if (x.Contains("-filter"))
+            if (line.Contains("-filter"))
             {
                 // Uses the first "(" in the line and assumes the line ends with ")", so anything
                 // after the closing parenthesis is cut wrongly.
-                return "{" + x.Substring((x.IndexOf("(") + 1), (x.Length - (x.IndexOf("(")) - 2)) + "}";
+                return "{" + line.Substring((line.IndexOf("(") + 1), (line.Length - (line.IndexOf("(")) - 2)) + "}";
             }
             else
             {
-                if (x.Contains("-id"))
+                if (line.Contains("-id"))
                 {
                     // The word after "-id" becomes the id; later words are not part of it.
-                    return "{\"_id\":\"" + x.Substring((x.IndexOf("-id") + 3), (x.Length - (x.IndexOf("-id")) - 3)).Trim().Split(' ')[0] + "\"}";
+                    return "{\"_id\":\"" + line.Substring((line.IndexOf("-id") + 3), (line.Length - (line.IndexOf("-id")) - 3)).Trim().Split(' ')[0] + "\"}";
                 }
                 else return null;
             }

@@ -14,23 +14,23 @@ namespace Syvotix.Cmd
 {
     public class BkLoader : BaseCmd
     {
-        public SearchResult obj;
+        public SearchResult logs;
 
         public void Load(string action, string command, string newtag, dynamic request)
         {
             // The search body always starts with an empty document object; the branches below fill
             // in or replace the filter fields.
-            dynamic pesq = JsonConvert.DeserializeObject(@"{}");
+            dynamic query = JsonConvert.DeserializeObject(@"{}");
             string tag = "";
-            pesq.document = JsonConvert.DeserializeObject(@"{}");
+            query.document = JsonConvert.DeserializeObject(@"{}");
             SearchResult res;
             if (action == "users")
             {
                 if (request.filter.ToString() != "all")
                 {
-                    pesq.document.profile = request.filter.ToString();
+                    query.document.profile = request.filter.ToString();
                 }
-                res = svc.SearchCall(Method.PUT, "Syvotix/ListUsers", pesq);
+                res = svc.SearchCall(Method.PUT, "Syvotix/ListUsers", query);
                 if (res != null)
                 {
                     if (res.Success)
@@ -61,27 +61,27 @@ namespace Syvotix.Cmd
                     // For "all", the document is set to null so the page search is sent with no
                     // filter at all. Templates instead keep an empty document, because the
                     // template flag must still be set on it.
-                    pesq.document = null;
+                    query.document = null;
                 }
                 else
                 {
-                    pesq.document = JsonConvert.DeserializeObject(@"{}");
+                    query.document = JsonConvert.DeserializeObject(@"{}");
                     // "-tag name" selects by exact tag, "name;version" selects by the tag before
                     // the semicolon, and any other text is treated as an application name.
                     if (tag.StartsWith("-tag"))
                     {
-                        pesq.document.tag = tag.Replace("-tag ", "");
+                        query.document.tag = tag.Replace("-tag ", "");
                     }
                     else if (tag.Contains(";"))
                     {
-                        pesq.document.tag = tag.Split(';')[0];
+                        query.document.tag = tag.Split(';')[0];
                     }
                     else
                     {
-                        pesq.document.application = request.filter.ToString();
+                        query.document.application = request.filter.ToString();
                     }
                 }
-                res = svc.SearchCall(Method.PUT, "Ho/Shis", pesq);
+                res = svc.SearchCall(Method.PUT, "Ho/Shis", query);
                 if (res != null)
                 {
                     if (res.Success)
@@ -166,26 +166,26 @@ namespace Syvotix.Cmd
             else if (action == "template" || action == "templates")
             {
                 tag = request.filter.ToString();
-                pesq.document = JsonConvert.DeserializeObject(@"{}");
+                query.document = JsonConvert.DeserializeObject(@"{}");
 
                 if (tag == "all")
                 {
                 }
                 else if (tag.StartsWith("-tag"))
                 {
-                    pesq.document.tag = tag.Replace("-tag ", "");
+                    query.document.tag = tag.Replace("-tag ", "");
                 }
                 else if (tag.Contains(";"))
                 {
-                    pesq.document.tag = tag.Split(';')[0];
+                    query.document.tag = tag.Split(';')[0];
                 }
                 else
                 {
-                    pesq.document.application = request.filter.ToString();
+                    query.document.application = request.filter.ToString();
                 }
                 // Every template search carries template = true, including the "all" case.
-                pesq.document.template = true;
-                res = svc.SearchCall(Method.PUT, "Ho/Templates", pesq);
+                query.document.template = true;
+                res = svc.SearchCall(Method.PUT, "Ho/Templates", query);
                 if (res != null)
                 {
                     if (res.Success)
@@ -262,29 +262,29 @@ namespace Syvotix.Cmd
         /// summary. The record is inserted before the caller saves it locally, so the file is
         /// written under the new tag.
         /// </summary>
-        private void CheckAndSaveNewTag(dynamic c, string newtag)
+        private void CheckAndSaveNewTag(dynamic entry, string newtag)
         {
             if (newtag != null)
             {
-                string s = string.Format("{0} saved as {1}", c.tag, newtag);
-                c.tag = newtag;
+                string message = string.Format("{0} saved as {1}", entry.tag, newtag);
+                entry.tag = newtag;
                 // Clearing _id makes the insert create a separate record rather than target the
                 // source entry.
-                c._id = null;
+                entry._id = null;
                 Console.WriteLine("Title:");
-                c.title = Console.ReadLine();
+                entry.title = Console.ReadLine();
                 Console.WriteLine("Container:");
-                c.container = Console.ReadLine();
+                entry.container = Console.ReadLine();
                 Console.WriteLine("Search tags:");
-                c.searchtags = Console.ReadLine();
+                entry.searchtags = Console.ReadLine();
                 Console.WriteLine("Short Summary:");
-                c.resume = Console.ReadLine();
+                entry.resume = Console.ReadLine();
                 // A failed insert prints the reply. The caller still writes the local file under
                 // the new tag.
-                var res = svc.Add(new InsertRequest("hoxshi", c));
+                var res = svc.Add(new InsertRequest("hoxshi", entry));
                 if (res.Success)
                 {
-                    Console.WriteLine(s);
+                    Console.WriteLine(message);
                 }
                 else
                 {
@@ -315,12 +315,12 @@ namespace Syvotix.Cmd
         /// Deletes by _id alone, so it removes exactly the entry returned by the search. A failed
         /// delete prints the reply.
         /// </summary>
-        private void RemoveTag(dynamic c) {
-            string s = string.Format("{0} has been deleted. ", c.tag);
-            var response = svc.Delete(new SearchRequest("hoxshi", new { _id = c._id }, false, 10000));
+        private void RemoveTag(dynamic entry) {
+            string message = string.Format("{0} has been deleted. ", entry.tag);
+            var response = svc.Delete(new SearchRequest("hoxshi", new { _id = entry._id }, false, 10000));
             if (response.Success)
             {
-                Console.WriteLine(s);
+                Console.WriteLine(message);
             }
             else
             {
@@ -336,14 +336,14 @@ namespace Syvotix.Cmd
         {
             Console.WriteLine();
             Console.Write("[Q] quit  [ID] display details:");
-            string s = Console.ReadLine();
-            int r;
-            if (int.TryParse(s, out r) && r >= 0 && r < obj.Results.Length)
+            string cmd = Console.ReadLine();
+            int intResult;
+            if (int.TryParse(cmd, out intResult) && intResult >= 0 && intResult < logs.Results.Length)
             {
-                Console.WriteLine("Content for call ID {0}:", s);
-                // The number is used directly as an index into obj.Results, which must already
+                Console.WriteLine("Content for call ID {0}:", cmd);
+                // The number is used directly as an index into logs.Results, which must already
                 // hold the log entries.
-                Console.WriteLine(obj.Results[r].content);
+                Console.WriteLine(logs.Results[intResult].content);
                 // Each valid ID adds one level of recursion until the user leaves.
                 ReadLogDetails();
             }
