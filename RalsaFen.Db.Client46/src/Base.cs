@@ -41,8 +41,8 @@ namespace RalsaFen.Db.Client46
           // Setting the member throws when the request has no storageType member, and the empty
           // catch drops that. Only a null storageType is replaced, so a value the caller set is
           // kept.
-          if ( ( request as dynamic ).storageType == null )
-            ( request as dynamic ).storageType = _storageType;
+          if ( request.storageType == null )
+            request.storageType = _storageType;
         }
         catch
         {
